@@ -22,7 +22,9 @@ namespace Alnotor.Tests
 
 		private readonly EasySwitchHelper helper = EasySwitchHelper.Instance;
 
-		private readonly string uninstallBat = Path.Combine(FolderInfo.GetPlatformInstallDir(), "EasySwitch", EasySwitchHelper.UninstallBatFile);
+		private static readonly string installDir = Path.Combine(FolderInfo.GetPlatformInstallDir(), "EasySwitch");
+
+		private readonly string uninstallBat = Path.Combine(installDir, EasySwitchHelper.UninstallBatFile);
 
 		/// <summary>
 		/// Registers the original driver's file, in a new folder, and clears Addin.PDX45: Mono keeps
@@ -105,7 +107,7 @@ namespace Alnotor.Tests
 			helper.RunBatFile("missing.bat");
 
 			timer.Stop();
-			Assert.Contains("Не найден файл " + Path.Combine(FolderInfo.GetPlatformInstallDir(), "EasySwitch", "missing.bat"), SettingsTests.LogText());
+			Assert.Contains("Не найден файл " + Path.Combine(installDir, "missing.bat"), SettingsTests.LogText());
 		}
 	}
 }
