@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 
 using Alnotor.MobileSMARTS.Desktop;
@@ -24,7 +25,12 @@ namespace Alnotor.Tests
 					<Config name=""Retail"" id=""r1"" OnlineSupport=""true"" BatchSupport=""false"" />
 				</Configs>");
 
-			var list = OneCConfigurationElement.GetAvaliableList(folder);
+			// Another reader holds the file open.
+			List<OneCConfigurationElement> list;
+			using (File.OpenRead(Path.Combine(folder, "1CConfigs.xml")))
+			{
+				list = OneCConfigurationElement.GetAvaliableList(folder);
+			}
 
 			Assert.Equal(2, list.Count);
 			var trade = list[0];

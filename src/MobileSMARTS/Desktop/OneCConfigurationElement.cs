@@ -42,7 +42,7 @@ namespace Alnotor.MobileSMARTS.Desktop
 			string configStreamName = typeof (OneCConfigurationElement).Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(configName));
 			var fileName = Path.Combine(folder, configName);
 			// A 1CConfigs.xml in the given folder takes precedence over the embedded copy.
-			using (Stream xmlStream = File.Exists(fileName) ? File.Open(fileName, FileMode.Open) : typeof(OneCConfigurationElement).Assembly.GetManifestResourceStream(configStreamName))
+			using (Stream xmlStream = File.Exists(fileName) ? File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite) : typeof(OneCConfigurationElement).Assembly.GetManifestResourceStream(configStreamName))
 			{
 				var doc = new XmlDocument();
 				// Null resolver stops external entities and DTDs from being fetched while loading.
