@@ -126,7 +126,10 @@ namespace Alnotor.Install
 				if (!text.Contains(installDir))
 					RunBatFile("appendText.bat", "regsvr32 " + installDir + @"\Pdx1c.dll /s");
 			}
-			catch { }
+			catch (Exception exception)
+			{
+				throw new InvalidOperationException("Не удалось прочитать файл " + currUninstallBat + ". Регистрация компонента не удалась.", exception);
+			}
 		}
 
 		/// <summary>
@@ -161,6 +164,7 @@ namespace Alnotor.Install
 					// after another.
 					process.WaitForExit();
 					var exitCode = process.ExitCode;
+					process.Dispose();
 				}
 				else
 				{
