@@ -13,7 +13,8 @@ namespace Alnotor.Tests
 		public void ReadsTheFolderFile()
 		{
 			var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-			File.WriteAllText(Path.Combine(folder, "1CConfigs.xml"),
+			var file = Path.Combine(folder, "1CConfigs.xml");
+			File.WriteAllText(file,
 				@"<Configs>
 					<Config name=""Trade"" id=""t1"" MainFilePath=""main.epf"" OneCConfigName=""UT"" OneCConfigVersion=""11.4"" SettingsFile=""ut.xml"" OnlineSupport=""True"" BatchSupport=""False"">
 						<Support TemplateName=""Receipt"">Приход</Support>
@@ -27,7 +28,7 @@ namespace Alnotor.Tests
 
 			// Another reader holds the file open.
 			List<OneCConfigurationElement> list;
-			using (File.OpenRead(Path.Combine(folder, "1CConfigs.xml")))
+			using (File.OpenRead(file))
 			{
 				list = OneCConfigurationElement.GetAvaliableList(folder);
 			}
