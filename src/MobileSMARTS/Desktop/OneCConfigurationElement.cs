@@ -36,7 +36,7 @@ namespace Alnotor.MobileSMARTS.Desktop
 
 		public static List<OneCConfigurationElement> GetAvaliableList(string folder)
 		{
-			var conts = new List<OneCConfigurationElement>();
+			var elements = new List<OneCConfigurationElement>();
 			// Picks the first resource whose name contains the file name; null if none, which only
 			// matters when no file exists on disk.
 			string configStreamName = typeof (OneCConfigurationElement).Assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(configName));
@@ -48,67 +48,67 @@ namespace Alnotor.MobileSMARTS.Desktop
 				// Null resolver stops external entities and DTDs from being fetched while loading.
 				doc.XmlResolver = null;
 				doc.Load(xmlStream);
-				// A document without a root "Configs" element leaves services null and the loop
+				// A document without a root "Configs" element leaves configs null and the loop
 				// throws.
-				var services = doc["Configs"];
-				foreach (XmlNode service in services.ChildNodes)
+				var configs = doc["Configs"];
+				foreach (XmlNode config in configs.ChildNodes)
 				{
-					var cont = new OneCConfigurationElement();
-					XmlAttribute attr = service.Attributes["name"];
+					var element = new OneCConfigurationElement();
+					XmlAttribute attr = config.Attributes["name"];
 					// Elements without a non-empty name and id are skipped entirely, not added
 					// with blanks.
 					if (attr != null && !string.IsNullOrEmpty(attr.Value))
 					{
-						cont.Name = attr.Value;
-						attr = service.Attributes["id"];
+						element.Name = attr.Value;
+						attr = config.Attributes["id"];
 						if (attr != null && !string.IsNullOrEmpty(attr.Value))
 						{
-							cont.ID = attr.Value;
+							element.ID = attr.Value;
 
-							attr = service.Attributes["MainFilePath"];
+							attr = config.Attributes["MainFilePath"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
-								cont.MainFilePath = attr.Value;
+								element.MainFilePath = attr.Value;
 							}
-							attr = service.Attributes["OneCConfigName"];
+							attr = config.Attributes["OneCConfigName"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
-								cont.OneCConfigName = attr.Value;
+								element.OneCConfigName = attr.Value;
 							}
-							attr = service.Attributes["OneCConfigVersion"];
+							attr = config.Attributes["OneCConfigVersion"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
-								cont.OneCConfigVersion = attr.Value;
+								element.OneCConfigVersion = attr.Value;
 							}
-							attr = service.Attributes["SettingsFile"];
+							attr = config.Attributes["SettingsFile"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
-								cont.SettingsFile = attr.Value;
+								element.SettingsFile = attr.Value;
 							}
-							attr = service.Attributes["OnlineSupport"];
+							attr = config.Attributes["OnlineSupport"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
 								// Only the exact text "True" enables online support; "true" or "1"
 								// give false.
-								cont.OnlineSupport = attr.Value == "True";
+								element.OnlineSupport = attr.Value == "True";
 							}
 							else
 							{
-								cont.OnlineSupport = false;
+								element.OnlineSupport = false;
 							}
-							attr = service.Attributes["BatchSupport"];
+							attr = config.Attributes["BatchSupport"];
 							if (attr != null && !string.IsNullOrEmpty(attr.Value))
 							{
 								// Any value except exactly "False" keeps batch support on, the
 								// opposite default to OnlineSupport.
-								cont.BatchSupport = attr.Value != "False";
+								element.BatchSupport = attr.Value != "False";
 							}
 							else
 							{
-								cont.BatchSupport = true;
+								element.BatchSupport = true;
 							}
 
-							foreach (XmlNode t in service.ChildNodes)
+							foreach (XmlNode t in config.ChildNodes)
 							{
 								// Only "Support" children become types; their inner text is the
 								// type name and TemplateName is optional.
@@ -121,15 +121,15 @@ namespace Alnotor.MobileSMARTS.Desktop
 										type.TemplateName = attr.Value;
 									}
 									type.Name = t.InnerText;
-									cont.SupportTypes.Add(type);
+									element.SupportTypes.Add(type);
 								}
 							}
-							conts.Add(cont);
+							elements.Add(element);
 						}
 					}
 				}
 			}
-			return conts;
+			return elements;
 		}
 	}
 
