@@ -37,9 +37,9 @@ namespace Alnotor.Opticon.PassthroughDriver
             try
             {
 				XmlSerializer x = new XmlSerializer(typeof(Settings));
-                using (XmlWriter xmlReader = XmlWriter.Create(filename))
+                using (XmlWriter xmlWriter = XmlWriter.Create(filename))
                 {
-                    x.Serialize(xmlReader, this);
+                    x.Serialize(xmlWriter, this);
                 }
             }
             catch (Exception exception)
