@@ -163,7 +163,6 @@ namespace Alnotor.Install
 					// Blocks the calling thread until the batch ends, so steps run strictly one
 					// after another.
 					process.WaitForExit();
-					var exitCode = process.ExitCode;
 					process.Dispose();
 				}
 				else
